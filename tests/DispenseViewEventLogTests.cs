@@ -1,0 +1,54 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Windows.Forms;
+using ABB.Robotics.Tps.Resources;
+using ABB.Robotics.Processes.Dispense;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+public class DispenseViewEventLogTests : IDisposable
+{
+	private string _path = Path.GetTempFileName();
+
+	public DispenseViewEventLogTests() {
+		Environment.SetEnvironmentVariable("CONTROLLER_EVENTLOG", _path);
+	}
+
+	public void Dispose() {
+		File.Delete(_path);
+	}
+
+	private static string Message(int category, int number, int sequence, string type = "Error", string body = "") {
+		return string.Format("<Message category=\"{0}\" number=\"{1}\" sequence=\"{2}\" type=\"{3}\" timestamp=\"2026-12-11T08:{2:00}:00\"><Title>Title {2}</Title>{4}</Message>",
+			category, number, sequence, type, body);
+	}
+
+	private void WriteLog(params string[] messages) {
+		File.WriteAllText(_path, "<EventLog>" + string.Concat(messages) + "</EventLog>");
+	}
+
+	private static DispenseViewEventLog OpenList() {
+		TpsResourceManager tpsRm = new TpsResourceManager("ABB.Robotics.Processes.Dispense.Resources.Strings", typeof(DispenseSystem).Assembly);
+		return new DispenseViewEventLog(new DispenseSystem(), tpsRm);
+	}
+
+	private static ListView Rows(Form dialog) {
+		return dialog.Controls[0].Controls.OfType<ListView>().Single();
+	}
+
+	[Fact]
+	public void ListShowsTheNewestTenDispenseMessages() {
+		WriteLog(Enumerable.Range(1, 12).Select(i => Message(11, 800 + i, i, i % 2 == 0 ? "Warning" : "Information"))
+			.Concat(new[] { Message(11, 799, 13), Message(11, 1001, 14), Message(12, 900, 15), Message(11, 1000, 16) }).ToArray());
+		using (DispenseViewEventLog list = OpenList()) {
+			string[][] rows = Rows(list).Items.Cast<ListViewItem>()
+				.Select(r => r.SubItems.Cast<ListViewItem.ListViewSubItem>().Select(s => s.Text).Concat(new[] { r.ImageIndex.ToString() }).ToArray()).ToArray();
+			Assert.Equal(new[] { "1000", "812", "811", "810", "809", "808", "807", "806", "805", "804" }, rows.Select(r => r[0]));
+			Assert.Equal(new[] { "1000", "Title 16", "2026-12-11 08:16:00", "0" }, rows[0]);
+			Assert.Equal(new[] { "812", "Title 12", "2026-12-11 08:12:00", "1" }, rows[1]);
+			Assert.Equal(new[] { "811", "Title 11", "2026-12-11 08:11:00", "2" }, rows[2]);
+		}
+	}
+}
