@@ -38,6 +38,36 @@ public class DispenseViewEventLogTests : IDisposable
 		return dialog.Controls[0].Controls.OfType<ListView>().Single();
 	}
 
+	private string[] WaitForTopRow(DispenseViewEventLog list, string[] messages, string code) {
+		list.Show();
+		WriteLog(messages);
+		ListView rows = Rows(list);
+		DateTime limit = DateTime.Now.AddSeconds(10);
+		while (rows.Items[0].Text != code && DateTime.Now < limit) {
+			Application.DoEvents();
+		}
+		return rows.Items.Cast<ListViewItem>().Select(r => r.Text).ToArray();
+	}
+
+	[Fact]
+	public void WrittenDispenseMessageAppearsOnTop() {
+		string[] log = { Message(11, 801, 1) };
+		WriteLog(log);
+		using (DispenseViewEventLog list = OpenList()) {
+			Assert.Equal(new[] { "900", "801" }, WaitForTopRow(list, log.Concat(new[] { Message(12, 850, 2), Message(11, 1001, 3), Message(11, 900, 4) }).ToArray(), "900"));
+		}
+	}
+
+	[Fact]
+	public void FullListDropsItsOldestRowForAWrittenMessage() {
+		string[] log = Enumerable.Range(1, 10).Select(i => Message(11, 800 + i, i)).ToArray();
+		WriteLog(log);
+		using (DispenseViewEventLog list = OpenList()) {
+			Assert.Equal(new[] { "950", "810", "809", "808", "807", "806", "805", "804", "803", "802" },
+				WaitForTopRow(list, log.Concat(new[] { Message(11, 950, 11) }).ToArray(), "950"));
+		}
+	}
+
 	[Fact]
 	public void ListShowsTheNewestTenDispenseMessages() {
 		WriteLog(Enumerable.Range(1, 12).Select(i => Message(11, 800 + i, i, i % 2 == 0 ? "Warning" : "Information"))
