@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Windows.Forms;
 using ABB.Robotics.Tps.Resources;
 using ABB.Robotics.Processes.Dispense;
@@ -79,6 +80,37 @@ public class DispenseViewEventLogTests : IDisposable
 			Assert.Equal(new[] { "1000", "Title 16", "2026-12-11 08:16:00", "0" }, rows[0]);
 			Assert.Equal(new[] { "812", "Title 12", "2026-12-11 08:12:00", "1" }, rows[1]);
 			Assert.Equal(new[] { "811", "Title 11", "2026-12-11 08:11:00", "2" }, rows[2]);
+		}
+	}
+
+	private static Form OpenDetailsOfRow(DispenseViewEventLog list, int index) {
+		list.Show();
+		ListView rows = Rows(list);
+		rows.Items[index].Selected = true;
+		typeof(ListView).GetMethod("OnItemActivate", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(rows, new object[] { EventArgs.Empty });
+		return list.OwnedForms.Single();
+	}
+
+	[Fact]
+	public void TappedRowOpensItsMessageWithTheSectionsItHas() {
+		WriteLog(Message(11, 801, 1), Message(11, 802, 2, "Warning",
+			"<Description>Pressure high.</Description><Consequences></Consequences><Causes>Cold.</Causes><Actions>Heat it.</Actions>"));
+		using (DispenseViewEventLog list = OpenList()) {
+			Control[] shown = OpenDetailsOfRow(list, 0).Controls[0].Controls.Cast<Control>().ToArray();
+			Assert.Equal(new[] { "Title 2", "2026-12-11 08:02:00", "Message 802" }, shown.OfType<Label>().Select(l => l.Text));
+			Assert.Equal("Description\r\nPressure high.\r\n\r\nCauses\r\nCold.\r\n\r\nActions\r\nHeat it.\r\n\r\n", shown.OfType<TextBox>().Single().Text);
+		}
+	}
+
+	[Fact]
+	public void CloseItemsCloseTheDialogs() {
+		WriteLog(Message(11, 801, 1));
+		using (DispenseViewEventLog list = OpenList()) {
+			Form details = OpenDetailsOfRow(list, 0);
+			details.Menu.MenuItems[0].PerformClick();
+			Assert.True(details.IsDisposed);
+			list.Menu.MenuItems[0].PerformClick();
+			Assert.True(list.IsDisposed);
 		}
 	}
 }
