@@ -1,6 +1,5 @@
 // Stand-in for ABB's FlexPendant SDK (the TPS user interface), which cannot be had here:
 // only the members that the Dispense dialogs call, made on the System.Windows.Forms controls.
-using System;
 using System.Drawing;
 using System.Reflection;
 using System.Resources;
