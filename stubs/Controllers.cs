@@ -168,8 +168,9 @@ namespace ABB.Robotics.Controllers.EventLogDomain
 			get { return _element.ToString(); }
 		}
 
-		// Holds nothing to free: the message stays readable, as the dialogs read it after disposing it.
+		// A disposed message holds no data: reading it throws.
 		public void Dispose() {
+			_element = null;
 		}
 	}
 }

@@ -55,7 +55,8 @@ public class DispenseViewEventLogTests : IDisposable
 		string[] log = { Message(11, 801, 1) };
 		WriteLog(log);
 		using (DispenseViewEventLog list = OpenList()) {
-			Assert.Equal(new[] { "900", "801" }, WaitForTopRow(list, log.Concat(new[] { Message(12, 850, 2), Message(11, 1001, 3), Message(11, 900, 4) }).ToArray(), "900"));
+			Assert.Equal(new[] { "901", "900", "801" },
+				WaitForTopRow(list, log.Concat(new[] { Message(12, 850, 2), Message(11, 1001, 3), Message(11, 900, 4), Message(11, 901, 5) }).ToArray(), "901"));
 		}
 	}
 
@@ -92,12 +93,13 @@ public class DispenseViewEventLogTests : IDisposable
 	}
 
 	[Fact]
-	public void TappedRowOpensItsMessageWithTheSectionsItHas() {
-		WriteLog(Message(11, 801, 1), Message(11, 802, 2, "Warning",
-			"<Description>Pressure high.</Description><Consequences></Consequences><Causes>Cold.</Causes><Actions>Heat it.</Actions>"));
+	public void TappedRowOpensItsMessageWithTheSectionsItHasAgainAndAgain() {
+		WriteLog(Message(11, 801, 1, "Warning",
+			"<Description>Pressure high.</Description><Consequences></Consequences><Causes>Cold.</Causes><Actions>Heat it.</Actions>"), Message(11, 802, 2));
 		using (DispenseViewEventLog list = OpenList()) {
-			Control[] shown = OpenDetailsOfRow(list, 0).Controls[0].Controls.Cast<Control>().ToArray();
-			Assert.Equal(new[] { "Title 2", "2026-12-11 08:02:00", "Message 802" }, shown.OfType<Label>().Select(l => l.Text));
+			OpenDetailsOfRow(list, 1);
+			Control[] shown = OpenDetailsOfRow(list, 1).Controls[0].Controls.Cast<Control>().ToArray();
+			Assert.Equal(new[] { "Title 1", "2026-12-11 08:01:00", "Message 801" }, shown.OfType<Label>().Select(l => l.Text));
 			Assert.Equal("Description\r\nPressure high.\r\n\r\nCauses\r\nCold.\r\n\r\nActions\r\nHeat it.\r\n\r\n", shown.OfType<TextBox>().Single().Text);
 		}
 	}

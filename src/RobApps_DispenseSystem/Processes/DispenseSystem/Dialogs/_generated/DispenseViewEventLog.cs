@@ -149,7 +149,6 @@ namespace ABB.Robotics.Processes.Dispense
 				eventLogCategory = _controller.EventLog.GetCategory(categoryId);
 				foreach (EventLogMessage msg in eventLogCategory.Messages) {
 					AddEventMessageToListView(msg, false);
-					msg.Dispose();
 				}
 			}
 			catch (Exception) {
@@ -188,7 +187,6 @@ namespace ABB.Robotics.Processes.Dispense
 						for (int index = 0;index < count;index++) {
 							evLog = (EventLogMessage)_lvFaults.Items[index].Tag; 
 							int seq= evLog.SequenceNumber;
-							evLog.Dispose();
 							evLog = null;
 							if ( msg.SequenceNumber > seq ) {
 								_lvFaults.Items.Insert(0, lvi);
@@ -231,12 +229,6 @@ namespace ABB.Robotics.Processes.Dispense
 			}
 			catch (Exception) {
 			}
-			finally {
-				if (msg != null) {
-					msg.Dispose();
-					msg = null;
-				}
-			}
 		}
 
 		private void EventLog_MessageWritten(object sender, ABB.Robotics.Controllers.EventLogDomain.MessageWrittenEventArgs e) {
@@ -251,6 +243,7 @@ namespace ABB.Robotics.Processes.Dispense
 
 				if (msg.CategoryId == DispenseCategory && msg.Number >= 800 && msg.Number <= 1000) {
 					AddEventMessageToListView(msg,true);
+					msg = null;
 				}
 			}
 			catch (Exception) {
