@@ -101,17 +101,8 @@ namespace ABB.Robotics.Tps.Windows.Forms
 				get { return _items.Count; }
 			}
 
-			// Setting a row to null removes it.
 			public ListViewItem this[int index] {
 				get { return (ListViewItem)_items[index]; }
-				set {
-					if (value == null) {
-						_items.RemoveAt(index);
-					}
-					else {
-						_items[index] = value;
-					}
-				}
 			}
 
 			public void Add(ListViewItem item) {
@@ -120,6 +111,10 @@ namespace ABB.Robotics.Tps.Windows.Forms
 
 			public void Insert(int index, ListViewItem item) {
 				_items.Insert(index, item);
+			}
+
+			public void RemoveAt(int index) {
+				_items.RemoveAt(index);
 			}
 
 			public void Clear() {

@@ -177,7 +177,7 @@ namespace ABB.Robotics.Processes.Dispense
 					int count = _lvFaults.Items.Count;
 					if (count >= _maxNoOfFaults) {
 						this._lvFaults.Items[count - 1].Dispose();
-						_lvFaults.Items[count - 1] = null;
+						_lvFaults.Items.RemoveAt(count - 1);
 						count--;
 					}
 					if (count == 0) {
