@@ -25,7 +25,7 @@ namespace ABB.Robotics.Processes.Dispense
 		private ABB.Robotics.Tps.Windows.Forms.ListView _lvFaults;
 		private ABB.Robotics.Tps.Windows.Forms.ColumnHeader _columnDateTime;
 		private ABB.Robotics.Tps.Windows.Forms.ColumnHeader _columnTitle;
-		private ABB.Robotics.Tps.Windows.Forms.ColumnHeader _columnActionTaken;
+		private ABB.Robotics.Tps.Windows.Forms.ColumnHeader _columnCode;
 		private ImageList _imageList;
 		private ABB.Robotics.Tps.Windows.Forms.MainMenu _mainMenu;
 		private Label _lblToOpen;
@@ -90,13 +90,13 @@ namespace ABB.Robotics.Processes.Dispense
 			this._lvFaults = new ABB.Robotics.Tps.Windows.Forms.ListView();
 			this._columnDateTime = new ABB.Robotics.Tps.Windows.Forms.ColumnHeader();
 			this._columnTitle = new ABB.Robotics.Tps.Windows.Forms.ColumnHeader();
-			this._columnActionTaken = new ABB.Robotics.Tps.Windows.Forms.ColumnHeader();
+			this._columnCode = new ABB.Robotics.Tps.Windows.Forms.ColumnHeader();
 			this._lblToOpen = new Label();
 			this._lblToOpen.Font = TpsFont.Font10b;
 			this._lblToOpen.Location = new System.Drawing.Point(0, 5);
 			this._lblToOpen.Size = new System.Drawing.Size(640, 20);
 			this._lblToOpen.Text = _tpsRm.GetString("OPTGLD_FAULTS_LBL_TAPTOOPEN");
-			this._lvFaults.Columns.Add(this._columnActionTaken);
+			this._lvFaults.Columns.Add(this._columnCode);
 			this._lvFaults.Columns.Add(this._columnTitle);
 			this._lvFaults.Columns.Add(this._columnDateTime);
 			this._lvFaults.ShowSelection = true;
@@ -106,7 +106,7 @@ namespace ABB.Robotics.Processes.Dispense
 			this._lvFaults.Location = new System.Drawing.Point(2, 25);
 			this._lvFaults.Size = new System.Drawing.Size(640, 305);
 			this._lvFaults.View = System.Windows.Forms.View.Details;
-			this._lvFaults.ItemActivate += new System.EventHandler(this._lvLastWeld_ItemActivate);
+			this._lvFaults.ItemActivate += new System.EventHandler(this._lvFaults_ItemActivate);
 			this._imageList = new ImageList();
 			_lvFaults.View = View.Details;
 			Image image = _tpsRm.GetImage("tpu-error16.png");
@@ -116,8 +116,8 @@ namespace ABB.Robotics.Processes.Dispense
 			image = _tpsRm.GetImage("tpu-information16.png");
 			this._imageList.Images.Add(image);
 			_lvFaults.SmallImageList = _imageList;
-			this._columnActionTaken.Text = _tpsRm.GetString("OPTGLD_FAULTS_LBL_CODE");
-			this._columnActionTaken.Width = 100;
+			this._columnCode.Text = _tpsRm.GetString("OPTGLD_FAULTS_LBL_CODE");
+			this._columnCode.Width = 100;
 			this._columnDateTime.Text = _tpsRm.GetString("OPTGLD_FAULTS_LBL_DATETIME");
 			this._columnDateTime.Width = 221;
 			this._columnTitle.Text = _tpsRm.GetString("OPTGLD_FAULTS_LBL_TITLE");
@@ -215,7 +215,7 @@ namespace ABB.Robotics.Processes.Dispense
 		}
 
 
-		private void _lvLastWeld_ItemActivate(object sender, EventArgs e) {
+		private void _lvFaults_ItemActivate(object sender, EventArgs e) {
 			EventLogMessage msg = null;
 			try {
 				msg = (EventLogMessage)_lvFaults.SelectedItem.Tag;
