@@ -74,10 +74,6 @@ namespace ABB.Robotics.Processes.Dispense
 						this._mainMenu.Dispose();
 						this._mainMenu = null;
 					}
-					if (_eventMessage != null) {
-						this._eventMessage.Dispose();
-						this._eventMessage = null;
-					}
 				}
 			}
 			base.Dispose(disposing);
@@ -108,13 +104,9 @@ namespace ABB.Robotics.Processes.Dispense
 			this._lvFaults.View = System.Windows.Forms.View.Details;
 			this._lvFaults.ItemActivate += new System.EventHandler(this._lvFaults_ItemActivate);
 			this._imageList = new ImageList();
-			_lvFaults.View = View.Details;
-			Image image = _tpsRm.GetImage("tpu-error16.png");
-			this._imageList.Images.Add(image);
-			image = _tpsRm.GetImage("tpu-waringSign16.png");
-			this._imageList.Images.Add(image);
-			image = _tpsRm.GetImage("tpu-information16.png");
-			this._imageList.Images.Add(image);
+			this._imageList.Images.Add(_tpsRm.GetImage("tpu-error16.png"));
+			this._imageList.Images.Add(_tpsRm.GetImage("tpu-waringSign16.png"));
+			this._imageList.Images.Add(_tpsRm.GetImage("tpu-information16.png"));
 			_lvFaults.SmallImageList = _imageList;
 			this._columnCode.Text = _tpsRm.GetString("OPTGLD_FAULTS_LBL_CODE");
 			this._columnCode.Width = 100;
@@ -173,7 +165,6 @@ namespace ABB.Robotics.Processes.Dispense
 					lvi.ImageIndex = (int)msg.Type;
 					lvi.SubItems.Add(msg.Title);
 					lvi.SubItems.Add(msg.TimeStamp.ToString("yyyy-MM-dd HH:mm:ss", System.Globalization.DateTimeFormatInfo.InvariantInfo));
-					lvi.Tag = msg;
 					int count = _lvFaults.Items.Count;
 					if (count >= _maxNoOfFaults) {
 						this._lvFaults.Items[count - 1].Dispose();
