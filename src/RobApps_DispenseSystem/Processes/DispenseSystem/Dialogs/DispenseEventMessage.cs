@@ -122,22 +122,22 @@ namespace ABB.Robotics.Processes.Dispense
 						switch (reader.Name) {
 							case "Description":
 							stringBuilder.Append(string.Format("{0}\r\n{1}\r\n", reader.Name, str));
-							stringBuilder.Append(string.Format("{0}\r\n", string.Empty));
+							stringBuilder.Append("\r\n");
 							break;
 
 							case "Consequences":
 							stringBuilder.Append(string.Format("{0}\r\n{1}\r\n", reader.Name, str));
-							stringBuilder.Append(string.Format("{0}\r\n", string.Empty));
+							stringBuilder.Append("\r\n");
 							break;
 
 							case "Causes":
 							stringBuilder.Append(string.Format("{0}\r\n{1}\r\n", reader.Name, str));
-							stringBuilder.Append(string.Format("{0}\r\n", string.Empty));
+							stringBuilder.Append("\r\n");
 							break;
 
 							case "Actions":
 							stringBuilder.Append(string.Format("{0}\r\n{1}\r\n", reader.Name, str));
-							stringBuilder.Append(string.Format("{0}\r\n", string.Empty));
+							stringBuilder.Append("\r\n");
 							break;
 						}
 					}
